@@ -135,7 +135,7 @@ class ETrain : TURetroGame, ITUChoose {
 				for (int j = StartY; ; j += Math.Sign(EndY - StartY)) {
 					for (int i = StartX; ; i += Math.Sign(EndX - StartX)) {
 						if (MyMap.getType(i, j) == MyMap.RAIL) {
-							MyMap.set(i, j, MyMap.JISYA);
+							MyMap.set(i, j, MyMap.JISYA, 0);
 						}
 						if (i == EndX) {
 							break;
