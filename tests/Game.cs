@@ -15,6 +15,7 @@ public class GameCollection : ICollectionFixture<Game> {
 /// </summary>
 public class Game : IDisposable {
 	internal static ETrain Form;
+	public static bool TitleAtStart;
 
 	public Game() {
 		MethodInfo main = typeof(ETrain).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
@@ -23,12 +24,16 @@ public class Game : IDisposable {
 			Thread.Sleep(50);
 		}
 		Form = (ETrain) TUGame.Game;
+		Run(() => TitleAtStart = ((TU2DWindow) Get("WndTitle")).Enable);
 	}
 	public void Dispose() {
 		Run(() => Form.Close());
 	}
 	public static void Run(Action a) {
 		Form.Invoke(a);
+	}
+	public static object Call(string name) {
+		return typeof(ETrain).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 	}
 	public static object Get(string name) {
 		return typeof(ETrain).GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public).GetValue(null);
@@ -40,15 +45,20 @@ public class Game : IDisposable {
 	public static void Choose(string name) {
 		Run(() => Form.choose(Get(name)));
 	}
+	/// <summary>Repaints with the pointer at (x, y) in screen units.</summary>
+	public static void Pointer(float x, float y) {
+		Run(() => {
+			float unit = Form.ClientSize.Height / Form.getHeightf();
+			TUMain.MouseX = (int) ((x + Form.getWidthf() / 2) * unit);
+			TUMain.MouseY = (int) ((Form.getHeightf() / 2 - y) * unit);
+			Form.Refresh();
+		});
+	}
 	/// <summary>Repaints with the view centred on cell (x, y), under the pointer.</summary>
 	public static void Point(int x, int y) {
 		Set("CenterX", x * 100f);
 		Set("CenterY", y * 100f);
-		Run(() => {
-			TUMain.MouseX = Form.ClientSize.Width / 2;
-			TUMain.MouseY = Form.ClientSize.Height / 2;
-			Form.Refresh();
-		});
+		Pointer(0, 0);
 	}
 	public static void Click(int x, int y) {
 		Point(x, y);
