@@ -38,7 +38,7 @@ public class GL1 {
 	[DllImport(Lib)] static extern void OSMesaPixelStore(int name, int value);
 	[DllImport(Lib)] static extern void glViewport(int x, int y, int w, int h);
 	[DllImport(Lib)] static extern void glBlendFunc(int s, int d);
-	[DllImport(Lib)] static extern void glFinish();
+	[DllImport(Lib)] internal static extern void glFinish();
 	[DllImport(Lib)] static extern void glRectf(float x1, float y1, float x2, float y2);
 	[DllImport(Lib)] static extern void glColor4ub(byte r, byte g, byte b, byte a);
 	[DllImport(Lib)] static extern void glFrustum(double l, double r, double b, double t, double n, double f);
@@ -76,9 +76,6 @@ public class GL1 {
 		EnableClientState(0x8074);
 		Enable(0x0BE2);
 		glBlendFunc(0x0302, 0x0303);
-	}
-	internal static void Finish() {
-		glFinish();
 	}
 	/// <summary>A filled rectangle in the colour 0xAARRGGBB.</summary>
 	internal static void Rect(uint c, float x1, float y1, float x2, float y2) {

@@ -104,7 +104,7 @@ public class TUGame : Form {
 		Texts.Clear();
 		Drawn = new List<TU2DButton>();
 		wmDraw();
-		GL1.Finish();
+		GL1.glFinish();
 		LastDrawn = Drawn;
 		e.Graphics.Clear(Color.Black);
 		e.Graphics.DrawImageUnscaled(Image, 0, 0);
