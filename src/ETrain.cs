@@ -14,10 +14,9 @@ class ETrain : TURetroGame, ITUChoose {
 	static float CenterX = 1600;
 	static float CenterY = 1600;
 	/// <summary>
-	/// Starts the clock at 09:00 of the first day: 60 ticks per second times 60*60*9 seconds, times
-	/// 100.
+	/// Starts the clock at 09:00 of the first day: 60*60*9 seconds times 60 ticks per second.
 	/// </summary>
-	static int Count = 60 * 60 * 9 * 100;
+	static int Count = 60 * 60 * 9 * 60;
 	static float Mag = 1;
 	static bool MoveCenter;
 	static bool MoveMouse;

@@ -239,6 +239,7 @@ class MyMap {
 		return getRailDY(a);
 	}
 	public static int getAngle(int mx, int my) {
+		if (!isRegion(mx, my)) return 0;
 		return Angle[my * Width + mx];
 	}
 	/// <summary>
@@ -256,6 +257,7 @@ class MyMap {
 		return diffAngle16(a, b) == 1 ? a : b;
 	}
 	public static int getType(int mx, int my) {
+		if (!isRegion(mx, my)) return AKICHI;
 		return Data[my * Width + mx];
 	}
 	public static void init(int width, int height) {

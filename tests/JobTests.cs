@@ -126,6 +126,11 @@ public class JobTests {
 		Assert.Equal(before, MyMap.getType(50, 15));
 		Assert.Equal(50, Game.Get("StartX"));
 		Assert.Equal(13, Game.Get("StartY"));
+		Game.Run(() => Game.Form.onMouseClickR(0, 0));
+		Game.Click(40, 1);
+		Game.Click(40, -3);
+		Assert.Equal(MyMap.RAIL, MyMap.getType(40, 0));
+		Assert.Equal(0, Game.Get("StartY"));
 	}
 
 	[Fact]
@@ -141,6 +146,11 @@ public class JobTests {
 		Assert.Equal(MyMap.JISYA, MyMap.getType(61, 31));
 		Assert.Equal(MyMap.HATAKE, MyMap.getType(62, 30));
 		Assert.Equal(MyMap.RAIL, MyMap.getType(63, 30));
+		MyMap.set(70, 0, MyMap.RAIL, 0);
+		Game.Run(() => Game.Form.onMouseClickR(0, 0));
+		Game.Click(70, 0);
+		Game.Click(70, -3);
+		Assert.Equal(MyMap.JISYA, MyMap.getType(70, 0));
 	}
 
 	[Fact]
@@ -162,5 +172,9 @@ public class JobTests {
 		});
 		Assert.Equal(16, t.Y);
 		Assert.Equal(102, t.X);
+		MyMap.set(30, 0, MyMap.RAIL, 12);
+		Game.Click(30, 0);
+		Game.Run(() => Game.Call("elapse"));
+		Assert.Equal(-1, Train.Obj[trains + 1].Y);
 	}
 }
