@@ -191,8 +191,8 @@ class ETrain : TURetroGame, ITUChoose {
 		if (Stop) {
 			return;
 		}
-		// Each doubling of Speed doubles the ticks per timer call; a negative Speed makes Pow
-		// return below 1, which truncates to 0 and freezes time while still redrawing nothing.
+		// Each step of Speed up doubles the ticks per timer call; a negative Speed makes Pow
+		// return below 1, which truncates to 0 and freezes time while the view still redraws.
 		for (int n = (int) Math.Pow(2, Speed); n > 0; n--) {
 			elapse();
 		}
@@ -228,7 +228,7 @@ class ETrain : TURetroGame, ITUChoose {
 			float G = 0.5f;
 			float B = 0.5f;
 			// Count ticks at 60 per simulated second, so one day is 24*60*60*60 ticks and d runs
-			// 0..360 over a day; e.g. noon gives 5184000 / 14400 = 360/2 = 180.
+			// 0..360 over a day; e.g. noon, 12*60*60*60 = 2592000 ticks, gives 2592000 / 14400 = 180.
 			float d = Count % (24 * 60 * 60 * 60) / 14400f;
 			if (d < 90) {
 				R -= (90 - d) / 60;

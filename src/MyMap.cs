@@ -148,7 +148,7 @@ class MyMap {
 		return diffAngle8(diffAngle16(a, b));
 	}
 	/// <summary>
-	/// Shortest signed turn from a to b in -8..7; 0 and 15 give 1, 15 and 0 give -1.
+	/// Shortest signed turn from a to b in -8..7; 0 and 15 give -1, 15 and 0 give 1.
 	/// </summary>
 	public static int diffAngle16(int a, int b) {
 		int r = b - a;
